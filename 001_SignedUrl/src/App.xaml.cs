@@ -13,11 +13,9 @@ using System.IO;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SignedUrl
 {
-    [XamlFilePath("App.xaml")]
     public partial class App : Application
     {
         private bool _isLicenseAccepted;

@@ -1,7 +1,7 @@
 using NdefLibrary.Ndef;
 using SignedUrl.Helpers;
 using SignedUrl.Messages.Models;
-using SignedUrl.Messages.Models.Protocol;
+using static SignedUrl.Messages.Models.Protocol;
 using System;
 using System.Linq;
 using System.Text;
@@ -27,7 +27,7 @@ namespace SignedUrl.Messages
 
            ndefMessage.Add(new NdefRecord()
             {
-                TypeNameFormat = NdefRecord.TypeNameFormatType.MimeMediaType,
+                TypeNameFormat = NdefRecord.TypeNameFormatType.Mime,
                 Type = Encoding.UTF8.GetBytes("n/p"),
                 Payload = Utils.Serialize(getConfig),
           });
@@ -61,7 +61,7 @@ namespace SignedUrl.Messages
 
             ndefMessage.Add(new NdefRecord()
             {
-                TypeNameFormat = NdefRecord.TypeNameFormatType.MimeMediaType,
+                TypeNameFormat = NdefRecord.TypeNameFormatType.Mime,
                 Type = Encoding.UTF8.GetBytes("n/p"),
                 Payload = ndefSetConfigCommand,
             });

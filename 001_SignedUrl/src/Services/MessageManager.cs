@@ -5,7 +5,7 @@ using NdefLibrary.Ndef;
 using SignedUrl.Interfaces;
 using SignedUrl.Messages;
 using SignedUrl.Messages.Models;
-using SignedUrl.Messages.Models.Protocol;
+using static SignedUrl.Messages.Models.Protocol;
 
 namespace SignedUrl.Services
 {
