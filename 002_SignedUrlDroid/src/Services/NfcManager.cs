@@ -6,6 +6,7 @@ using Android.Content;
 using Android.Nfc;
 using Android.Nfc.Tech;
 using NdefLibrary.Ndef;
+using NdefMessage = NdefLibrary.Ndef.NdefMessage;
 using SignedUrl.Interfaces;
 
 namespace SignedUrl.Droid.Services

@@ -1,0 +1,7 @@
+// Stand-in for android.content.Context.
+namespace Android.Content
+{
+    public class Context
+    {
+    }
+}
