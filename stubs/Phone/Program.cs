@@ -18,7 +18,7 @@ namespace Phone
         private const string Commands =
             "commands: set N VALUE | click N | click TEXT | menu TEXT | link URL | outside | tap | tap plain | pause | resume | screen | quit";
 
-        private static readonly TimeSpan QuietSpell = TimeSpan.FromMilliseconds(200);
+        private static readonly TimeSpan QuietSpell = TimeSpan.FromMilliseconds(300);
 
         private static readonly SignedUrlTag SignedUrlTag = new SignedUrlTag();
         private static readonly PlainTag PlainTag = new PlainTag();
