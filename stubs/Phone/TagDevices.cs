@@ -17,7 +17,7 @@ namespace Phone
     /// </summary>
     internal class PlainTag : INdefMemory
     {
-        protected byte[] Memory = new NdefMessage { new NdefRecord() }.ToByteArray();
+        protected byte[] Memory { get; set; } = new NdefMessage { new NdefRecord() }.ToByteArray();
 
         public byte[] Read() => Memory;
 

@@ -17,9 +17,10 @@ namespace SignedUrl.Tests
         {
             var folder = Launcher.NewDataFolder();
 
-            var declined = Launcher.Run(folder, "click Decline", "screen");
+            var declined = Launcher.Run(folder, "outside", "click Decline", "screen");
             Assert.Contains("at your own risk", declined.Screens[0]);
-            Assert.Single(declined.Screens);
+            Assert.Contains("[2] Button: Decline", declined.Screens[1]);
+            Assert.Equal(2, declined.Screens.Count);
             Assert.NotEqual(0, declined.ExitCode);
 
             var accepted = Launcher.Run(folder, "click Accept");
