@@ -39,19 +39,18 @@ namespace Android.Nfc
         }
 
         /// <summary>
-        /// A tag held to the phone, on the main thread. Returns false when no activity takes it.
+        /// A tag held to the phone, on the main thread.
         /// </summary>
-        public bool Discover(Tag tag)
+        public void Discover(Tag tag)
         {
             if (_activity == null || (_filters != null && !_filters.Any(f => f.Action == ActionTagDiscovered)))
             {
-                return false;
+                return;
             }
 
             var intent = new Intent(_pendingIntent.Context, _activity.GetType()) { Action = ActionTagDiscovered };
             intent.PutExtra(ExtraTag, tag);
             _activity.NewIntent(intent);
-            return true;
         }
     }
 }
