@@ -5,19 +5,16 @@ namespace Android.App
 {
     public sealed class PendingIntent
     {
-        private PendingIntent(Context context, Intent intent)
+        private PendingIntent(Context context)
         {
             Context = context;
-            Intent = intent;
         }
 
         internal Context Context { get; }
 
-        internal Intent Intent { get; }
-
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, int flags)
         {
-            return new PendingIntent(context, intent);
+            return new PendingIntent(context);
         }
     }
 }
