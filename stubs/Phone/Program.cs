@@ -16,7 +16,7 @@ namespace Phone
     internal static class Program
     {
         private const string Commands =
-            "commands: set N VALUE | click N | click TEXT | menu TEXT | link URL | outside | tap | tap plain | pause | resume | screen | quit";
+            "commands: set N VALUE | click N | click TEXT | doubleclick N | doubleclick TEXT | menu TEXT | link URL | outside | tap | tap plain | pause | resume | screen | quit";
 
         private static readonly TimeSpan QuietSpell = TimeSpan.FromMilliseconds(300);
 
@@ -78,11 +78,17 @@ namespace Phone
                     var parts = argument.Split(' ', 2);
                     return Set(screen, parts[0], parts.Length > 1 ? parts[1] : "");
                 case "click":
+                case "doubleclick":
                     var button = (int.TryParse(argument, out var number) && number >= 1 && number <= screen.Controls.Count
                             ? screen.Controls[number - 1]
                             : screen.Controls.FirstOrDefault(c => (c as Button)?.Text == argument)) as Button;
                     if (button == null || !button.IsEnabled) return $"no enabled button {argument}";
                     button.SendClicked();
+                    if (words[0] == "doubleclick")
+                    {
+                        // The second tap comes before the app has handled the first.
+                        button.SendClicked();
+                    }
                     return null;
                 case "menu":
                     var shell = screen.Top as Shell;

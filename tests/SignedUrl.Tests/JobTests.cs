@@ -53,7 +53,7 @@ namespace SignedUrl.Tests
         [Fact]
         public void TapReadsTheTagIntoAPopupAndYesFillsThePage()
         {
-            var run = Launcher.Run(Launcher.NewDataFolder(), "click Accept", "set 3 on", "set 4 2", "tap", "click Yes", "tap plain");
+            var run = Launcher.Run(Launcher.NewDataFolder(), "click Accept", "set 3 on", "set 4 2", "tap", "doubleclick Yes", "tap plain");
             var popup = run.Screens[4];
 
             foreach (var line in new[] { "Id: 04:5A:13:7C:21:9E:80:3B", "Count: 1", "URL: ", "Unit: Celsius",
@@ -73,7 +73,7 @@ namespace SignedUrl.Tests
             var folder = Launcher.NewDataFolder();
             var run = Launcher.Run(folder, "click Accept", "click Apply", "click OK",
                 "set 1 example.com/t", "set 3 on", "set 4 -1.5", "set 5 5", "set 6 on",
-                "click Apply", "tap", "click OK", "tap", "click No", "click Apply", "tap");
+                "click Apply", "tap", "doubleclick OK", "tap", "click No", "click Apply", "tap");
 
             Assert.Contains("URL cannot be empty!", run.Screens[2]);
             Assert.Contains("Tap the tag to write configuration", run.Screens[9]);

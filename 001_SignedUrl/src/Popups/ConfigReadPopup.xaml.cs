@@ -21,6 +21,7 @@ namespace SignedUrl.Popups
 
         private ConfigResponse _configResponse;
         private bool _hasRequestedCancel;
+        private bool _hasExited;
 
         public ConfigReadPopup()
         {
@@ -185,13 +186,20 @@ namespace SignedUrl.Popups
 
         private async Task ExitAsync(ConfigResponse configResponse)
         {
+            // A second tap on Yes, No or Cancel while the popup closes leaves it to the first one,
+            // so no other page is popped.
+            if (_hasExited)
+            {
+                return;
+            }
+            _hasExited = true;
+
             // Handlers are detached before popping so a tag tap or session end arriving after exit
             // cannot update this page or call ExitAsync again.
             _nfcManager.IosSessionEndedEvent -= OnIosSessionEndedEvent;
             _nfcManager.TagTappedEvent -= OnTagTapped;
             await PopupNavigation.Instance.PopAsync();
-            // SetResult throws if called twice, so ExitAsync must run only once per popup; the
-            // buttons calling it are hidden or shown together per state.
+            // SetResult throws if called twice; the flag above makes ExitAsync run once per popup.
             _tcs.SetResult(configResponse);
         }
 

@@ -18,6 +18,7 @@ namespace SignedUrl.Popups
         private readonly ConfigCommand _configCommand;
         private TaskCompletionSource<object> _tcs = new TaskCompletionSource<object>();
         private bool _hasRequestedCancel;
+        private bool _hasExited;
 
         /// <summary>
         /// Services are resolved from the app-wide provider, so INfcManager and IMessageManager
@@ -164,6 +165,14 @@ namespace SignedUrl.Popups
 
         private async Task ExitAsync()
         {
+            // A second tap on OK or Cancel while the popup closes leaves it to the first one, so
+            // no other page is popped and SetResult runs once.
+            if (_hasExited)
+            {
+                return;
+            }
+            _hasExited = true;
+
             // Handlers are detached before popping so a late tap or session end cannot update or
             // rewrite through a closed popup.
             _nfcManager.IosSessionEndedEvent -= OnIosSessionEndedEvent;
