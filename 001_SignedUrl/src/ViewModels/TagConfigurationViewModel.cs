@@ -45,7 +45,9 @@ namespace SignedUrl.ViewModels
         public ICommand UrlUnfocusedCommand => new Command(() =>
         {
             var index = UrlText.IndexOf(_UrlDelimiter);
-            var stripped = index < 0 ? UrlText : UrlText.Remove(0, index + _UrlDelimiter.Length);
+            // Only a scheme is stripped: a "://" after a '/', '?' or '#', as in a query, is part of
+            // the link.
+            var stripped = index < 0 || UrlText.IndexOfAny(new[] { '/', '?', '#' }) < index ? UrlText : UrlText.Remove(0, index + _UrlDelimiter.Length);
             UrlText = _Https + stripped;
         });
 
@@ -254,7 +256,7 @@ namespace SignedUrl.ViewModels
                 BitConverter.ToUInt32(keyBytes.ToArray(), 12)
             };
 
-            var url = UrlText.Replace(_Https, string.Empty);
+            var url = UrlText.StartsWith(_Https) ? UrlText.Remove(0, _Https.Length) : UrlText;
             if (url == string.Empty)
             {
                 var popup = new InfoPopup(null, null, "URL cannot be empty!");
@@ -308,7 +310,7 @@ namespace SignedUrl.ViewModels
 
         private void SetToPreferences()
         {
-            Preferences.Set(nameof(UrlText), UrlText.Replace(_Https, string.Empty));
+            Preferences.Set(nameof(UrlText), UrlText.StartsWith(_Https) ? UrlText.Remove(0, _Https.Length) : UrlText);
             Preferences.Set(nameof(KeyText), KeyText);
             Preferences.Set(nameof(IsToggledTemperature), IsToggledTemperature);
             Preferences.Set(nameof(TemperatureOffsetSliderValue), TemperatureOffsetSliderValue);
