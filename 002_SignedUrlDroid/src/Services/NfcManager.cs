@@ -69,9 +69,9 @@ namespace SignedUrl.Droid.Services
             Android.Content.Intent intent = e.Intent;
 
             var action = intent.Action;
-            // Only tag-discovered intents replace the stored tag; other actions leave the previous
-            // one in place.
-            if (action == NfcAdapter.ActionTagDiscovered)
+            // Tag- and NDEF-discovered intents (a tag holding a MIME record comes as the latter)
+            // replace the stored tag; other actions leave the previous one in place.
+            if (action == NfcAdapter.ActionTagDiscovered || action == NfcAdapter.ActionNdefDiscovered)
             {
                 _tag = intent.GetParcelableExtra(NfcAdapter.ExtraTag) as Tag;
 
