@@ -1,6 +1,6 @@
 // Stand-in for android.content.IntentFilter: the action an activity takes, and for NDEF dispatch the
-// MIME types it takes ("*/*" or "type/*" as wildcards). Categories narrow it on a phone; the
-// stand-in's NFC dispatch does not look at them.
+// MIME types it takes ("*/*" takes any). Categories narrow it on a phone; the stand-in's NFC
+// dispatch does not look at them.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -26,7 +26,6 @@ namespace Android.Content
         {
         }
 
-        internal bool TakesDataType(string type) => _dataTypes.Any(t => t == "*/*" || t == type
-            || (t.EndsWith("/*") && type.StartsWith(t.Substring(0, t.Length - 1))));
+        internal bool TakesDataType(string type) => _dataTypes.Any(t => t == "*/*" || t == type);
     }
 }
