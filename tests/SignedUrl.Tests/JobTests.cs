@@ -72,13 +72,13 @@ namespace SignedUrl.Tests
         {
             var folder = Launcher.NewDataFolder();
             var run = Launcher.Run(folder, "click Accept", "click Apply", "click OK",
-                "set 1 example.com/t", "set 3 on", "set 4 -1.5", "set 5 5", "set 6 on",
+                "set 1 example.com/t\u00fc", "set 3 on", "set 4 -1.5", "set 5 5", "set 6 on",
                 "click Apply", "tap", "doubleclick OK", "tap", "click No", "click Apply", "tap");
 
             Assert.Contains("URL cannot be empty!", run.Screens[2]);
             Assert.Contains("Tap the tag to write configuration", run.Screens[9]);
             Assert.Contains("Label: Success", run.Screens[10]);
-            foreach (var line in new[] { "URL: example.com/t", "Unit: Fahrenheit", "Offset: -1.5",
+            foreach (var line in new[] { "URL: example.com/t\u00fc", "Unit: Fahrenheit", "Offset: -1.5",
                 "Resolution: 12 bits, 100ms conversion time", "Lock: True" })
             {
                 Assert.Contains(line, run.Screens[12]);
@@ -86,7 +86,7 @@ namespace SignedUrl.Tests
             Assert.Contains("Label: Failed!", run.Last);
 
             var restart = Launcher.Run(folder).Screens[0];
-            foreach (var line in new[] { "Entry Enter URL: https://example.com/t", "Switch: on", "Slider: -1.5",
+            foreach (var line in new[] { "Entry Enter URL: https://example.com/t\u00fc", "Switch: on", "Slider: -1.5",
                 "Offset: -1.5", "Resolution: 12 bits, 100ms conversion time", "CheckBox: on" })
             {
                 Assert.Contains(line, restart);

@@ -266,11 +266,12 @@ namespace SignedUrl.ViewModels
             else
             {
 
-                // The link is NUL-padded to 174 characters, and UrlLen keeps the unpadded length.
+                // The link is NUL-padded to 174 characters, and UrlLen keeps its length in UTF-8
+                // bytes, which the tag counts.
                 // Offset goes back to tenths, e.g. 2.5 becomes 25.
                 var command = new ConfigCommand
                 {
-                    UrlLen = url.Length,
+                    UrlLen = Encoding.UTF8.GetByteCount(url),
                     Url = Encoding.UTF8.GetBytes(url.PadRight(174, '\0')),
                     Offset = Convert.ToInt32(TemperatureOffsetSliderValue * 10),
                     Resolution = TemperatureResolutionIndex + 2,
