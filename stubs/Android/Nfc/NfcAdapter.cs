@@ -45,6 +45,11 @@ namespace Android.Nfc
         /// </summary>
         public void Discover(Tag tag)
         {
+            if (_activity == null)
+            {
+                return;
+            }
+
             // As on a phone: a tag whose first NDEF record has a MIME type that an NDEF_DISCOVERED
             // filter takes comes as NDEF_DISCOVERED; any other tag as TAG_DISCOVERED, where a filter
             // takes that.
@@ -52,8 +57,7 @@ namespace Android.Nfc
             var action = mimeType != null && _filters != null
                 && _filters.Any(f => f.Action == ActionNdefDiscovered && f.TakesDataType(mimeType))
                 ? ActionNdefDiscovered : ActionTagDiscovered;
-            if (_activity == null || (action == ActionTagDiscovered && _filters != null
-                && !_filters.Any(f => f.Action == ActionTagDiscovered)))
+            if (action == ActionTagDiscovered && _filters != null && !_filters.Any(f => f.Action == ActionTagDiscovered))
             {
                 return;
             }
