@@ -51,7 +51,7 @@ namespace SignedUrl.Messages
                 url = configCommand.Url,
                 offset = Convert.ToSByte(configCommand.Offset),
                 resolution = (byte)configCommand.Resolution,
-                unit = (byte)(int)configCommand.Unit,
+                unit = (byte)configCommand.Unit,
                 key = configCommand.Key,
                 _lock = configCommand.Lock ? (byte)1 : (byte)0
             };

@@ -172,8 +172,8 @@ namespace SignedUrl.Popups
                     $"Count: {_configResponse.Count}{Environment.NewLine}" +
                     "URL: " + Encoding.UTF8.GetString(_configResponse.Url.Take(_configResponse.UrlLen).ToArray()) + Environment.NewLine +
                     $"Unit: {_configResponse.Unit}{Environment.NewLine}" +
-                    $"Temperature: {((double)_configResponse.Temperature) / 10.0 - 40.0}{Environment.NewLine}" +
-                    $"Offset: {(double)_configResponse.Offset / 10.0}{Environment.NewLine}" +
+                    $"Temperature: {_configResponse.Temperature / 10.0 - 40.0}{Environment.NewLine}" +
+                    $"Offset: {_configResponse.Offset / 10.0}{Environment.NewLine}" +
                     $"Resolution: {resolutions[index]}{Environment.NewLine}" +
                     $"Lock: {_configResponse.Lock}{Environment.NewLine}";
                 description.Text = "Would you like to update screen parameters with these values?";

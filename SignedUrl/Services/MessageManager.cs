@@ -87,8 +87,8 @@ namespace SignedUrl.Services
                 }
 
                 // If no reply came, result is null and the exception is caught below, giving
-                // false. A Result of 0 means success.
-                if (result.Result == 0)
+                // false. A Result of Ok means success.
+                if (result.Result == EResult.Ok)
                 {
                     return true;
                 }

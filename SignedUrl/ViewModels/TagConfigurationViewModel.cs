@@ -204,7 +204,7 @@ namespace SignedUrl.ViewModels
                 // The tag keeps the offset in tenths: 25 becomes 2.5.
                 TemperatureOffsetSliderValue = (double)response.Offset / 10;
                 // Reverses Apply, which sends the index plus 2.
-                TemperatureResolutionIndex = response.Resolution - 2;
+                TemperatureResolutionIndex = response.Resolution - _ResolutionOffset;
                 IsToggledTemperature = response.Unit == EUnit.Fahrenheit;
                 IsLockChecked = response.Lock;
                 if (TemperatureResolutionIndex > 2)
@@ -250,10 +250,10 @@ namespace SignedUrl.ViewModels
             // Packs the key into four 32-bit words in the machine's byte order.
             var key = new[]
             {
-                BitConverter.ToUInt32(keyBytes.ToArray(), 0),
-                BitConverter.ToUInt32(keyBytes.ToArray(), 4),
-                BitConverter.ToUInt32(keyBytes.ToArray(), 8),
-                BitConverter.ToUInt32(keyBytes.ToArray(), 12)
+                BitConverter.ToUInt32(keyBytes, 0),
+                BitConverter.ToUInt32(keyBytes, 4),
+                BitConverter.ToUInt32(keyBytes, 8),
+                BitConverter.ToUInt32(keyBytes, 12)
             };
 
             var url = UrlText.StartsWith(_Https) ? UrlText.Remove(0, _Https.Length) : UrlText;
@@ -272,9 +272,9 @@ namespace SignedUrl.ViewModels
                 var command = new ConfigCommand
                 {
                     UrlLen = Encoding.UTF8.GetByteCount(url),
-                    Url = Encoding.UTF8.GetBytes(url.PadRight(174, '\0')),
+                    Url = Encoding.UTF8.GetBytes(url.PadRight(Protocol.APP_MSG_MAX_LEN_URL, '\0')),
                     Offset = Convert.ToInt32(TemperatureOffsetSliderValue * 10),
-                    Resolution = TemperatureResolutionIndex + 2,
+                    Resolution = TemperatureResolutionIndex + _ResolutionOffset,
                     Unit = IsToggledTemperature ? EUnit.Fahrenheit : EUnit.Celsius,
                     Key = key,
                     Lock = IsLockChecked
