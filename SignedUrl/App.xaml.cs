@@ -32,10 +32,10 @@ namespace SignedUrl
             string fullConfig = Path.Combine(cacheDirectory, "SignedUrl.appsettings.json");
 
             var host = new HostBuilder()
-                .ConfigureHostConfiguration(context =>
+                .ConfigureHostConfiguration(builder =>
                 {
-                    context.AddCommandLine(new string[] { $"ContentRoot={FileSystem.AppDataDirectory}" });
-                    context.AddJsonFile(fullConfig);
+                    builder.AddCommandLine(new string[] { $"ContentRoot={FileSystem.AppDataDirectory}" });
+                    builder.AddJsonFile(fullConfig);
                 })
                 .ConfigureServices((context, services) =>
                 {

@@ -31,36 +31,36 @@ namespace SignedUrl.Helpers
         /// Reads a struct from the start of the buffer. Returns null for a null, empty or too-short
         /// buffer. Extra trailing bytes are ignored.
         /// </summary>
-        public static object Deserialize(byte[] rawdatas, System.Type anytype)
+        public static object Deserialize(byte[] bytes, System.Type type)
         {
-            int rawsize = Marshal.SizeOf(anytype);
+            int size = Marshal.SizeOf(type);
 
-            if (rawdatas == null || rawdatas.Length == 0 || rawsize > rawdatas.Length)
+            if (bytes == null || bytes.Length == 0 || size > bytes.Length)
             {
                 return null;
             }
 
             // Pinning keeps the array from moving while PtrToStructure reads from its address.
-            GCHandle handle = GCHandle.Alloc(rawdatas, GCHandleType.Pinned);
-            object anything = Marshal.PtrToStructure(handle.AddrOfPinnedObject(), anytype);
+            GCHandle handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+            object structure = Marshal.PtrToStructure(handle.AddrOfPinnedObject(), type);
             handle.Free();
 
-            return anything;
+            return structure;
         }
 
         /// <summary>
         /// The buffer size comes from the marshalled layout, so ByValArray fields take their
         /// SizeConst length.
         /// </summary>
-        public static byte[] Serialize(object anything)
+        public static byte[] Serialize(object structure)
         {
-            byte[] rawdatas = new byte[Marshal.SizeOf(anything)];
-            GCHandle handle = GCHandle.Alloc(rawdatas, GCHandleType.Pinned);
+            byte[] bytes = new byte[Marshal.SizeOf(structure)];
+            GCHandle handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
             System.IntPtr pBuffer = handle.AddrOfPinnedObject();
-            Marshal.StructureToPtr(anything, pBuffer, false);
+            Marshal.StructureToPtr(structure, pBuffer, false);
             handle.Free();
 
-            return rawdatas;
+            return bytes;
         }
     }
 }
