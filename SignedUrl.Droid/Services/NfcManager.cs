@@ -66,7 +66,7 @@ namespace SignedUrl.Droid.Services
 
         private void MainActivity_NewIntentEvent(object sender, MainActivity.IntentEventArgs e)
         {
-            Android.Content.Intent intent = e.Intent;
+            Intent intent = e.Intent;
 
             var action = intent.Action;
             // Tag- and NDEF-discovered intents (a tag holding a MIME record comes as the latter)
@@ -120,17 +120,17 @@ namespace SignedUrl.Droid.Services
 
             try
             {
-                List<global::Android.Nfc.NdefRecord> list = new List<global::Android.Nfc.NdefRecord>();
+                List<Android.Nfc.NdefRecord> list = new List<Android.Nfc.NdefRecord>();
 
                 for (int i = 0; i < ndefMessage.Count; i++)
                 {
                     // Every record is written as well-known TNF, whatever the incoming record
                     // used.
-                    list.Add(new global::Android.Nfc.NdefRecord(global::Android.Nfc.NdefRecord.TnfWellKnown,
+                    list.Add(new Android.Nfc.NdefRecord(Android.Nfc.NdefRecord.TnfWellKnown,
                                    ndefMessage[i].Type, ndefMessage[i].Id, ndefMessage[i].Payload));
                 }
 
-                global::Android.Nfc.NdefMessage message = new global::Android.Nfc.NdefMessage(list.ToArray());
+                Android.Nfc.NdefMessage message = new Android.Nfc.NdefMessage(list.ToArray());
 
                 ndef = Ndef.Get(_tag);
                 ndef.Connect();

@@ -1,7 +1,6 @@
 using SignedUrl.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static SignedUrl.Interfaces.ITagConfigurationViewModel;
 
 namespace SignedUrl.Views
 {
