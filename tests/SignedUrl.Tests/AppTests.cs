@@ -4,9 +4,9 @@ using Xunit;
 namespace SignedUrl.Tests
 {
     /// <summary>
-    /// One test a job, each through the launcher with a fresh data folder.
+    /// One test for each thing the app does, each through the launcher with a fresh data folder.
     /// </summary>
-    public class JobTests
+    public class AppTests
     {
         private const string Page = "Page: NHS31xx - Signed URL";
         private const string ResolutionWarning = "Some phones may not be able to read out the URL";
